@@ -1,0 +1,93 @@
+using System.Threading;
+
+namespace ValvoVel.Threading
+{
+    /// <summary>
+    /// Counting semaphore built on Monitor; the count never goes below zero.
+    /// </summary>
+    class Semaphore
+    {
+        int _count = 0;
+
+        public Semaphore(int count)
+        {
+            _count = count;
+        }
+
+        public void Acquire()
+        {
+            try
+            {
+                lock (this)
+                {
+                    // A loop rather than an if, since PulseAll wakes every waiter and another may
+                    // take the permit first.
+                    while (!(_count > 0))
+                    {
+                        Monitor.Wait(this);
+                    }
+                    _count--;
+                    // Pulses after taking a permit so that waiters built on this class, such as
+                    // Exchanger and Rendezvous, re-check their state.
+                    Monitor.PulseAll(this);
+                }
+            }
+            catch (ThreadInterruptedException)
+            {
+                Monitor.PulseAll(this);
+            }
+        }
+
+        public void Release()
+        {
+            try
+            {
+                lock (this)
+                {
+                    _count++;
+                    Monitor.PulseAll(this);
+                }
+            }
+            catch (ThreadInterruptedException)
+            {
+                Monitor.PulseAll(this);
+            }
+        }
+
+        /// <summary>
+        /// Waits at most once, for timeOut ms. Being woken early without a free permit returns
+        /// false, even before the timeout runs out.
+        /// </summary>
+        public bool TryAcquire(int timeOut)
+        {
+            try
+            {
+                lock (this)
+                {
+                    if (_count > 0)
+                    {
+                        _count--;
+                        Monitor.PulseAll(this);
+                        return true;
+                    }
+                    else
+                    {
+                        Monitor.Wait(this, timeOut);
+                        if (_count > 0)
+                        {
+                            _count--;
+                            Monitor.PulseAll(this);
+                            return true;
+                        }
+                        Monitor.PulseAll(this);
+                        return false;
+                    }
+                }
+            }
+            catch (ThreadInterruptedException)
+            {
+                throw;
+            }
+        }
+    }
+}
