@@ -51,14 +51,14 @@ namespace ValvoVel
         }
 
         /// <summary>
-        /// A null thread counts as finished. Exact equality misses combined states, such as Stopped
-        /// together with Background.
+        /// A null thread counts as finished. The state flags are tested, so combined states such as
+        /// Stopped together with Background, or Stopped with AbortRequested under Mono, count too.
         /// </summary>
         public static bool IsStoppedOrAborted(Thread thread)
         {
             if (thread == null) return true;
 
-            return thread.ThreadState == ThreadState.Stopped || thread.ThreadState == ThreadState.Aborted;
+            return (thread.ThreadState & (ThreadState.Stopped | ThreadState.Aborted)) != 0;
         }
     }
 

@@ -308,8 +308,8 @@ namespace ValvoVel
 
         #region Format
         /// <summary>
-        /// NaN and infinity become "99:99:99". Hours wrap at 24 because days are dropped, so 90061
-        /// seconds gives "01:01:01".
+        /// NaN and infinity become "99:99:99". Hours are the total hours, so 90061 seconds gives
+        /// "25:01:01".
         /// </summary>
         public static string ToHHMMSS(double seconds)
         {
@@ -324,7 +324,7 @@ namespace ValvoVel
             else
             {
                 TimeSpan ts = TimeSpan.FromSeconds(seconds);
-                return string.Format("{0:D2}:{1:D2}:{2:D2}", ts.Hours, ts.Minutes, ts.Seconds);
+                return string.Format("{0:D2}:{1:D2}:{2:D2}", (int)ts.TotalHours, ts.Minutes, ts.Seconds);
             }
         }
         #endregion
