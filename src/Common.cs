@@ -79,7 +79,8 @@ namespace ValvoVel
 
                 foreach (string fileName in fileList)
                 {
-                    string fi = new FileInfo(fileName).Name;
+                    // An empty folder is stored under its own name with a trailing "/".
+                    string fi = fileName.EndsWith("/") ? new DirectoryInfo(fileName).Name + "/" : new FileInfo(fileName).Name;
                     ZipEntry entry = new ZipEntry(fi);
 
                     zipOutputStream.PutNextEntry(entry);
@@ -172,9 +173,9 @@ namespace ValvoVel
                 {
                     if (theEntry.Name.IndexOf(".ini") < 0)
                     {
-                        string fullPath = directoryName + "\\" + theEntry.Name;
+                        string fullPath = directoryName + Path.DirectorySeparatorChar + theEntry.Name;
                         // Removes a space that directly follows a path separator.
-                        fullPath = fullPath.Replace("\\ ", "\\");
+                        fullPath = fullPath.Replace(Path.DirectorySeparatorChar + " ", Path.DirectorySeparatorChar.ToString());
                         // Entries whose path resolves outside outputFolder, for example through
                         // "..", are skipped.
                         if (!IsInsideFolder(fullPath, directoryName)) continue;
@@ -213,7 +214,7 @@ namespace ValvoVel
         /// </summary>
         private static bool IsInsideFolder(string path, string folder)
         {
-            string basePath = Path.GetFullPath(folder + "\\");
+            string basePath = Path.GetFullPath(folder + Path.DirectorySeparatorChar);
             if (!basePath.EndsWith(Path.DirectorySeparatorChar.ToString()))
                 basePath += Path.DirectorySeparatorChar;
             string targetPath = Path.GetFullPath(path);
