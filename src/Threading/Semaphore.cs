@@ -55,8 +55,8 @@ namespace ValvoVel.Threading
         }
 
         /// <summary>
-        /// Waits at most once, for timeOut ms. Being woken early without a free permit returns
-        /// false, even before the timeout runs out.
+        /// Waits up to timeOut ms in all; being woken early without a free permit waits again for
+        /// the time that is left.
         /// </summary>
         public bool TryAcquire(int timeOut)
         {
@@ -72,7 +72,12 @@ namespace ValvoVel.Threading
                     }
                     else
                     {
-                        Monitor.Wait(this, timeOut);
+                        int deadline = System.Environment.TickCount + timeOut, left = timeOut;
+                        while (!(_count > 0) && left > 0)
+                        {
+                            Monitor.Wait(this, left);
+                            left = deadline - System.Environment.TickCount;
+                        }
                         if (_count > 0)
                         {
                             _count--;
