@@ -2,6 +2,7 @@ using System;
 using System.Text.RegularExpressions;
 using System.Text;
 using System.Collections.Generic;
+using System.Globalization;
 
 namespace ValvoVel
 {
@@ -386,7 +387,7 @@ namespace ValvoVel
             foreach (Match m in matchs)
             {
                 Match dm = Regex.Match(m.Value, DoublePattern);
-                result.Append(m.Value.Replace(dm.Value, PadZeros(Convert.ToDouble(dm.Value), totalWidth)));
+                result.Append(m.Value.Replace(dm.Value, PadZeros(Convert.ToDouble(dm.Value, CultureInfo.InvariantCulture), totalWidth)));
             }
 
             Match match = Regex.Match(input, @"(?<=\d)\D+$");
@@ -402,17 +403,16 @@ namespace ValvoVel
 
         public static string PadZeros(double value, int totalWidth)
         {
-            // Convert.ToInt16 throws outside -32768..32767, and it rounds, so whole numbers are
-            // padded directly. Fractions are split on "." and so depend on a culture that uses "."
-            // as the decimal mark.
-            if (value == (int)Convert.ToInt16(value))
+            // Convert.ToInt32 rounds, so whole numbers are padded directly. Fractions are written
+            // in the invariant culture and split on its ".".
+            if (value == (int)Convert.ToInt32(value))
             {
-                return PadZeros((int)Convert.ToInt16(value), totalWidth);
+                return PadZeros((int)Convert.ToInt32(value), totalWidth);
             }
             else
             {
-                string[] s = value.ToString().Split('.');
-                s[0] = PadZeros((int)Convert.ToInt16(s[0]), totalWidth);
+                string[] s = value.ToString(CultureInfo.InvariantCulture).Split('.');
+                s[0] = PadZeros((int)Convert.ToInt32(s[0]), totalWidth);
                 return s[0] + "." + s[1];
             }
         }

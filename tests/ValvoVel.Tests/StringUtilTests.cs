@@ -1,4 +1,6 @@
 using System;
+using System.Globalization;
+using System.Threading;
 using Xunit;
 
 namespace ValvoVel.Tests
@@ -76,6 +78,17 @@ namespace ValvoVel.Tests
             Assert.Equal("v01.2b03", StringUtil.PadZeros("v1.2b3", 2));
             Assert.Equal("a001b", StringUtil.PadZeros("a1b", 3));
             Assert.Equal("abc", StringUtil.PadZeros("abc", 3));
+            Assert.Equal("n40000", StringUtil.PadZeros("n40000", 3));
+            CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                Assert.Equal("v01.2b03", StringUtil.PadZeros("v1.2b3", 2));
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = culture;
+            }
         }
     }
 }
