@@ -111,6 +111,7 @@ namespace ValvoVel
 
             HttpWebResponse response = (HttpWebResponse)httpWebRequest.GetResponse();
             string result = new StreamReader(response.GetResponseStream()).ReadToEnd();
+            response.Close();
 
             return result;
         }
@@ -137,7 +138,7 @@ namespace ValvoVel
 
         /// <summary>
         /// Downloads again until the local length equals the server's Content-Length. If the server
-        /// reports -1 (unknown), the loop never ends.
+        /// reports -1 (unknown), the file is downloaded once.
         /// </summary>
         public static void DownloadFile(string url, string filePath, bool verifyAfterDownload)
         {
@@ -145,11 +146,11 @@ namespace ValvoVel
             {
                 long fileSize = GetFileSize(url), localFileSize = 0;
 
-                while (localFileSize != fileSize)
+                do
                 {
                     WebClient.DownloadFile(url, filePath);
                     localFileSize = new FileInfo(filePath).Length;
-                };
+                } while (fileSize >= 0 && localFileSize != fileSize);
             }
             else
                 WebClient.DownloadFile(url, filePath);

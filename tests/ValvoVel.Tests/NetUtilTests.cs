@@ -46,10 +46,12 @@ namespace ValvoVel.Tests
                         break;
                     case "/empty-twice": body = ++emptyAnswers > 2 ? "third" : ""; break;
                     case "/file": body = new string('x', 100000); break;
+                    case "/blank": break;
+                    case "/chunked": body = "abc"; context.Response.SendChunked = true; break;
                     default: context.Response.StatusCode = 404; break;
                 }
                 byte[] data = Encoding.ASCII.GetBytes(body);
-                context.Response.ContentLength64 = data.Length;
+                if (!context.Response.SendChunked) context.Response.ContentLength64 = data.Length;
                 context.Response.OutputStream.Write(data, 0, data.Length);
                 context.Response.Close();
             }
@@ -105,6 +107,14 @@ namespace ValvoVel.Tests
             File.Delete(path);
             NetUtil.DownloadFile(url + "file", path, false);
             Assert.Equal(100000, new FileInfo(path).Length);
+            // No Content-Length (size -1) and an empty file (size 0) are each downloaded once.
+            Thread download = new Thread(() => NetUtil.DownloadFile(url + "chunked", path)) { IsBackground = true };
+            download.Start();
+            Assert.True(download.Join(5000));
+            Assert.Equal(3, new FileInfo(path).Length);
+            File.Delete(path);
+            NetUtil.DownloadFile(url + "blank", path);
+            Assert.True(File.Exists(path));
         }
 
         [Fact]
