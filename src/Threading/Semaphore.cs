@@ -34,7 +34,8 @@ namespace ValvoVel.Threading
             }
             catch (ThreadInterruptedException)
             {
-                Monitor.PulseAll(this);
+                lock (this) Monitor.PulseAll(this);
+                throw;
             }
         }
 
@@ -50,7 +51,12 @@ namespace ValvoVel.Threading
             }
             catch (ThreadInterruptedException)
             {
-                Monitor.PulseAll(this);
+                lock (this)
+                {
+                    _count++;
+                    Monitor.PulseAll(this);
+                }
+                throw;
             }
         }
 
