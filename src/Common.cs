@@ -70,8 +70,6 @@ namespace ValvoVel
         /// </summary>
         public static void ZipFiles(ICollection<string> fileList, string outputFile, string password)
         {
-            FileStream fileStream = null;
-
             using (ZipOutputStream zipOutputStream = new ZipOutputStream(File.Create(outputFile)))
             {
                 if (!string.IsNullOrEmpty(password)) zipOutputStream.Password = password;
@@ -88,16 +86,16 @@ namespace ValvoVel
                     // A path ending in "/" marks an empty folder: the entry gets no data.
                     if (!fileName.EndsWith("/"))
                     {
-                        if (fileStream != null) fileStream.Dispose();
-                        fileStream = File.OpenRead(fileName);
-                        // Reads each whole file into memory at once.
-                        byte[] buffer = new byte[fileStream.Length];
-                        fileStream.Read(buffer, 0, buffer.Length);
-                        zipOutputStream.Write(buffer, 0, buffer.Length);
+                        using (FileStream fileStream = File.OpenRead(fileName))
+                        {
+                            // Reads each whole file into memory at once.
+                            byte[] buffer = new byte[fileStream.Length];
+                            fileStream.Read(buffer, 0, buffer.Length);
+                            zipOutputStream.Write(buffer, 0, buffer.Length);
+                        }
                     }
                 }
 
-                if (fileStream != null) fileStream.Dispose();
                 zipOutputStream.Finish();
                 zipOutputStream.Close();
             }
@@ -158,6 +156,7 @@ namespace ValvoVel
             ZipEntry theEntry;
             string tmpEntry = String.Empty;
 
+            using (s)
             while ((theEntry = s.GetNextEntry()) != null)
             {
                 string directoryName = outputFolder;
@@ -186,6 +185,7 @@ namespace ValvoVel
 
                         int size = 2048;
                         byte[] data = new byte[2048];
+                        using (streamWriter)
                         while (true)
                         {
                             size = s.Read(data, 0, data.Length);
