@@ -249,7 +249,7 @@ namespace ValvoVel
                 throw new Exception("No double found.");
             }
 
-            return Convert.ToDouble(match.Value);
+            return Convert.ToDouble(match.Value, CultureInfo.InvariantCulture);
         }
 
         /// <summary>

@@ -79,11 +79,17 @@ namespace ValvoVel.Tests
             Assert.Equal("a001b", StringUtil.PadZeros("a1b", 3));
             Assert.Equal("abc", StringUtil.PadZeros("abc", 3));
             Assert.Equal("n40000", StringUtil.PadZeros("n40000", 3));
+        }
+
+        [Fact]
+        public void NumbersKeepTheirDecimalPointInACommaCulture()
+        {
             CultureInfo culture = Thread.CurrentThread.CurrentCulture;
             Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
             try
             {
                 Assert.Equal("v01.2b03", StringUtil.PadZeros("v1.2b3", 2));
+                Assert.Equal(3.25, StringUtil.PickDouble("x 3.25 y"));
             }
             finally
             {
