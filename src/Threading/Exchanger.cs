@@ -8,23 +8,23 @@ namespace ValvoVel.Threading
     /// </summary>
     class Exchanger<T>
     {
-        Semaphore _m1 = new Semaphore(1);
-        Semaphore _m2 = new Semaphore(0);
+        Semaphore _entry = new Semaphore(1);
+        Semaphore _partnerArrived = new Semaphore(0);
 
         T _dataHolder = default(T);
         bool _isFirst = true;
 
         public void Exchange(ref T value)
         {
-            _m1.Acquire();
+            _entry.Acquire();
             lock (this)
             {
                 if (_isFirst)
                 {
                     _isFirst = false;
                     _dataHolder = value;
-                    // Lets the partner thread in while this one waits on _m2.
-                    _m1.Release();
+                    // Lets the partner thread in while this one waits on _partnerArrived.
+                    _entry.Release();
                 }
                 else
                 {
@@ -32,19 +32,19 @@ namespace ValvoVel.Threading
                     T tmp = value;
                     value = _dataHolder;
                     _dataHolder = tmp;
-                    _m2.Release();
+                    _partnerArrived.Release();
                     return;
                 }
             }
 
-            _m2.Acquire();
+            _partnerArrived.Acquire();
             lock (this)
             {
                 value = _dataHolder;
                 _dataHolder = default(T);
-                // _m1 is freed only once the swap is done, so a third caller cannot interfere with
+                // _entry is freed only once the swap is done, so a third caller cannot interfere with
                 // a pair in progress.
-                _m1.Release();
+                _entry.Release();
             }
         }
     }

@@ -9,33 +9,33 @@ namespace ValvoVel.Threading
     class Rendezvous
     {
         int _count = 0;
-        Semaphore _m1 = new Semaphore(3);
-        Semaphore _m2 = new Semaphore(0);
+        Semaphore _entry = new Semaphore(_needed);
+        Semaphore _exit = new Semaphore(0);
 
         const int _needed = 3;
 
         public void CountMe()
         {
-            _m1.Acquire();
+            _entry.Acquire();
             lock (this)
             {
                 _count++;
-                if (_count == 3)
+                if (_count == _needed)
                 {
-                    for (int i = 0; i < 3; i++)
-                        _m2.Release();
+                    for (int i = 0; i < _needed; i++)
+                        _exit.Release();
                 }
             }
-            // The third arrival releases _m2 three times, once for each waiting thread.
-            _m2.Acquire();
+            // The third arrival releases _exit three times, once for each waiting thread.
+            _exit.Acquire();
             lock (this)
             {
                 _count--;
                 // The last thread out reopens the three entry slots for the next group.
                 if (_count == 0)
                 {
-                    for (int i = 0; i < 3; i++)
-                        _m1.Release();
+                    for (int i = 0; i < _needed; i++)
+                        _entry.Release();
                 }
             }
         }
