@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using System.Threading;
 
 namespace ValvoVel.Threading
@@ -25,7 +24,7 @@ namespace ValvoVel.Threading
                 int result = 0;
                 lock (queue)
                 {
-                    result = queue.Count();
+                    result = queue.Count;
                 }
                 return result; 
             }
