@@ -22,7 +22,7 @@ namespace ValvoVel.Threading
                 {
                     // A loop rather than an if, since PulseAll wakes every waiter and another may
                     // take the permit first.
-                    while (!(_count > 0))
+                    while (_count <= 0)
                     {
                         Monitor.Wait(this);
                     }
@@ -66,38 +66,31 @@ namespace ValvoVel.Threading
         /// </summary>
         public bool TryAcquire(int timeOut)
         {
-            try
+            lock (this)
             {
-                lock (this)
+                if (_count > 0)
                 {
+                    _count--;
+                    Monitor.PulseAll(this);
+                    return true;
+                }
+                else
+                {
+                    int deadline = System.Environment.TickCount + timeOut, left = timeOut;
+                    while (_count <= 0 && left > 0)
+                    {
+                        Monitor.Wait(this, left);
+                        left = deadline - System.Environment.TickCount;
+                    }
                     if (_count > 0)
                     {
                         _count--;
                         Monitor.PulseAll(this);
                         return true;
                     }
-                    else
-                    {
-                        int deadline = System.Environment.TickCount + timeOut, left = timeOut;
-                        while (!(_count > 0) && left > 0)
-                        {
-                            Monitor.Wait(this, left);
-                            left = deadline - System.Environment.TickCount;
-                        }
-                        if (_count > 0)
-                        {
-                            _count--;
-                            Monitor.PulseAll(this);
-                            return true;
-                        }
-                        Monitor.PulseAll(this);
-                        return false;
-                    }
+                    Monitor.PulseAll(this);
+                    return false;
                 }
-            }
-            catch (ThreadInterruptedException)
-            {
-                throw;
             }
         }
     }
