@@ -380,14 +380,14 @@ namespace ValvoVel
         public static string PadZeros(string input, int totalWidth)
         {
             StringBuilder result = new StringBuilder();
-            MatchCollection matchs = Regex.Matches(input, @"\D*" + DoublePattern);
+            MatchCollection matches = Regex.Matches(input, @"\D*" + DoublePattern);
 
-            if (matchs.Count == 0) return input;
+            if (matches.Count == 0) return input;
 
-            foreach (Match m in matchs)
+            foreach (Match m in matches)
             {
-                Match dm = Regex.Match(m.Value, DoublePattern);
-                result.Append(m.Value.Replace(dm.Value, PadZeros(Convert.ToDouble(dm.Value, CultureInfo.InvariantCulture), totalWidth)));
+                Match numberMatch = Regex.Match(m.Value, DoublePattern);
+                result.Append(m.Value.Replace(numberMatch.Value, PadZeros(Convert.ToDouble(numberMatch.Value, CultureInfo.InvariantCulture), totalWidth)));
             }
 
             Match match = Regex.Match(input, @"(?<=\d)\D+$");
@@ -405,14 +405,14 @@ namespace ValvoVel
         {
             // Convert.ToInt32 rounds, so whole numbers are padded directly. Fractions are written
             // in the invariant culture and split on its ".".
-            if (value == (int)Convert.ToInt32(value))
+            if (value == Convert.ToInt32(value))
             {
-                return PadZeros((int)Convert.ToInt32(value), totalWidth);
+                return PadZeros(Convert.ToInt32(value), totalWidth);
             }
             else
             {
                 string[] s = value.ToString(CultureInfo.InvariantCulture).Split('.');
-                s[0] = PadZeros((int)Convert.ToInt32(s[0]), totalWidth);
+                s[0] = PadZeros(Convert.ToInt32(s[0]), totalWidth);
                 return s[0] + "." + s[1];
             }
         }
