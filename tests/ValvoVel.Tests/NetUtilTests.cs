@@ -35,26 +35,37 @@ namespace ValvoVel.Tests
                 HttpListenerContext context;
                 try { context = listener.GetContext(); }
                 catch (Exception) { return; }
-                HttpListenerRequest request = context.Request;
-                string body = "";
-                switch (request.Url.AbsolutePath)
-                {
-                    case "/page": body = "hello"; break;
-                    case "/post":
-                        body = request.HttpMethod + " " + request.ContentType + " " +
-                            new StreamReader(request.InputStream).ReadToEnd();
-                        break;
-                    case "/empty-twice": body = ++emptyAnswers > 2 ? "third" : ""; break;
-                    case "/file": body = new string('x', 100000); break;
-                    case "/blank": break;
-                    case "/chunked": body = "abc"; context.Response.SendChunked = true; break;
-                    default: context.Response.StatusCode = 404; break;
-                }
-                byte[] data = Encoding.ASCII.GetBytes(body);
-                if (!context.Response.SendChunked) context.Response.ContentLength64 = data.Length;
+                // Each request gets its own thread, so a write to a client that gave up (GetFileSize
+                // reads only the headers) cannot hold up the next request.
+                ThreadPool.QueueUserWorkItem(_ => Answer(context));
+            }
+        }
+
+        void Answer(HttpListenerContext context)
+        {
+            HttpListenerRequest request = context.Request;
+            string body = "";
+            switch (request.Url.AbsolutePath)
+            {
+                case "/page": body = "hello"; break;
+                case "/post":
+                    body = request.HttpMethod + " " + request.ContentType + " " +
+                        new StreamReader(request.InputStream).ReadToEnd();
+                    break;
+                case "/empty-twice": body = ++emptyAnswers > 2 ? "third" : ""; break;
+                case "/file": body = new string('x', 100000); break;
+                case "/blank": break;
+                case "/chunked": body = "abc"; context.Response.SendChunked = true; break;
+                default: context.Response.StatusCode = 404; break;
+            }
+            byte[] data = Encoding.ASCII.GetBytes(body);
+            if (!context.Response.SendChunked) context.Response.ContentLength64 = data.Length;
+            try
+            {
                 context.Response.OutputStream.Write(data, 0, data.Length);
                 context.Response.Close();
             }
+            catch (Exception) { }
         }
 
         public void Dispose()
