@@ -78,8 +78,8 @@ namespace ValvoVel
                 foreach (string fileName in fileList)
                 {
                     // An empty folder is stored under its own name with a trailing "/".
-                    string fi = fileName.EndsWith("/") ? new DirectoryInfo(fileName).Name + "/" : new FileInfo(fileName).Name;
-                    ZipEntry entry = new ZipEntry(fi);
+                    string entryName = fileName.EndsWith("/") ? new DirectoryInfo(fileName).Name + "/" : new FileInfo(fileName).Name;
+                    ZipEntry entry = new ZipEntry(entryName);
 
                     zipOutputStream.PutNextEntry(entry);
 
@@ -154,7 +154,6 @@ namespace ValvoVel
                 s.Password = password;
 
             ZipEntry theEntry;
-            string tmpEntry = String.Empty;
 
             using (s)
             while ((theEntry = s.GetNextEntry()) != null)
@@ -198,12 +197,9 @@ namespace ValvoVel
                                 break;
                             }
                         }
-
-                        streamWriter.Close();
                     }
                 }
             }
-            s.Close();
 
             if (deleteZipFile) File.Delete(zipPathAndFile);
         }
