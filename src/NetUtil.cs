@@ -66,10 +66,10 @@ namespace ValvoVel
             }
             else
             {
-                Uri u1 = new Uri(absoluteURL);
-                Uri u = new Uri(u1, relativeURL);
+                Uri baseUri = new Uri(absoluteURL);
+                Uri uri = new Uri(baseUri, relativeURL);
 
-                return u.AbsoluteUri;
+                return uri.AbsoluteUri;
             }
         }
 
@@ -163,10 +163,10 @@ namespace ValvoVel
             req.UserAgent = "Foo";
             req.Accept = "*/*";
             HttpWebResponse resp = (HttpWebResponse)req.GetResponse();
-            long clen = resp.ContentLength;
+            long contentLength = resp.ContentLength;
             resp.Close();
             req.Abort();
-            return clen;
+            return contentLength;
         }
 
         /// <summary>
