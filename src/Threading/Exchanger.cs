@@ -42,8 +42,8 @@ namespace ValvoVel.Threading
             {
                 value = _dataHolder;
                 _dataHolder = default(T);
-                // _entry is freed only once the swap is done, so a third caller cannot interfere with
-                // a pair in progress.
+                // _entry is freed only once the swap is done, so a third caller cannot interfere
+                // with a pair in progress.
                 _entry.Release();
             }
         }
